@@ -19,7 +19,7 @@ public static class Lexer
                 if(char.IsLetter(ch)||ch=='_') { int st=i; while(i<s.Length&&(char.IsLetterOrDigit(s[i])||s[i]=='_')) {i++;c++;} string x=s[st..i].ToUpperInvariant(); t.Add(new(BcplTokenKind.Keyword,x,tl,tc)); continue; }
                 i++;c++; k = ch switch {'+'=>BcplTokenKind.Plus,'-'=>BcplTokenKind.Minus,'*'=>BcplTokenKind.Star,'/'=>BcplTokenKind.Slash,'%'=>BcplTokenKind.Percent,'='=>BcplTokenKind.Equal,'&'=>BcplTokenKind.Ampersand,'|'=>BcplTokenKind.Pipe,'!'=>BcplTokenKind.Bang,'<'=>BcplTokenKind.Less,'>'=>BcplTokenKind.Greater,'('=>BcplTokenKind.LeftParen,')'=>BcplTokenKind.RightParen,';'=>BcplTokenKind.Semicolon,_=>BcplTokenKind.End};
                 if(ch==':'&&i<s.Length&&s[i]=='=') {i++;c++;k=BcplTokenKind.ColonEqual;} else if(ch=='~'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.TildeEqual;} else if(ch=='<'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.LessEqual;} else if(ch=='>'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.GreaterEqual;}
-                if(k==BcplTokenKind.End) throw new BcplLexException($"Unexpected character '{ch}'",tl,tc); t.Add(new(k,ch.ToString(),tl,tc));
+                if(k==BcplTokenKind.End) throw new BcplLexException($"Unexpected character '{ch}'",tl,tc); t.Add(new(k,s[(i-(c-tc))..i],tl,tc));
             }
         }
         t.Add(new(BcplTokenKind.End,string.Empty,l,c)); return t;

@@ -59,6 +59,20 @@ public sealed class BcplLanguageCoreTests
         Assert.Equal("25\n20\n-9\n", output);
     }
 
+    [Fact]
+    public void ComparisonsUseTheWholeOperator()
+    {
+        var source = """
+            LET i = 0
+            WHILE i <= 3 DO i := i + 1
+            PRINT i
+            IF 2 >= 2 THEN PRINT 1
+            IF 2 ~= 3 THEN PRINT 2
+            IF 2 ~= 2 THEN PRINT 3
+            """;
+        Assert.Equal("4\n1\n2\n", CompileAndRun(source).Output);
+    }
+
     [Theory]
     [InlineData("PRINT 7 / (1 - 1)", "BCPL division by zero")]
     [InlineData("PRINT 7 % 0", "BCPL modulo by zero")]
