@@ -16,7 +16,7 @@ public static class Lexer
             else {
                 int tc=c,tl=l; BcplTokenKind k;
                 if(char.IsDigit(ch)) {int st=i;while(i<s.Length&&char.IsDigit(s[i])){i++;c++;}t.Add(new(BcplTokenKind.Number,s[st..i],tl,tc));continue;}
-                if(char.IsLetter(ch)||ch=='_') { int st=i; while(i<s.Length&&(char.IsLetterOrDigit(s[i])||s[i]=='_')) {i++;c++;} string x=s[st..i].ToUpperInvariant(); t.Add(new(BcplTokenKind.Keyword,x,tl,tc)); continue; }
+                if(char.IsLetter(ch)||ch=='_') { int st=i; while(i<s.Length&&(char.IsLetterOrDigit(s[i])||s[i]=='_')) {i++;c++;} t.Add(new(BcplTokenKind.Keyword,s[st..i].ToUpperInvariant(),tl,tc)); continue; }
                 i++;c++; k = ch switch {'+'=>BcplTokenKind.Plus,'-'=>BcplTokenKind.Minus,'*'=>BcplTokenKind.Star,'/'=>BcplTokenKind.Slash,'%'=>BcplTokenKind.Percent,'='=>BcplTokenKind.Equal,'&'=>BcplTokenKind.Ampersand,'|'=>BcplTokenKind.Pipe,'!'=>BcplTokenKind.Bang,'<'=>BcplTokenKind.Less,'>'=>BcplTokenKind.Greater,'('=>BcplTokenKind.LeftParen,')'=>BcplTokenKind.RightParen,';'=>BcplTokenKind.Semicolon,_=>BcplTokenKind.End};
                 if(ch==':'&&i<s.Length&&s[i]=='=') {i++;c++;k=BcplTokenKind.ColonEqual;} else if(ch=='~'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.TildeEqual;} else if(ch=='<'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.LessEqual;} else if(ch=='>'&&i<s.Length&&s[i]=='='){i++;c++;k=BcplTokenKind.GreaterEqual;}
                 if(k==BcplTokenKind.End) throw new BcplLexException($"Unexpected character '{ch}'",tl,tc); t.Add(new(k,s[(i-(c-tc))..i],tl,tc));
